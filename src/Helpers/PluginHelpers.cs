@@ -1,4 +1,5 @@
 using Resto.Front.Api.VivaWalletPlugin.Encrypt;
+using Resto.Front.Api.VivaWalletPlugin.Models;
 using Resto.Front.Api.VivaWalletPlugin.VivaWalletTypes;
 using System;
 using System.Globalization;
@@ -68,6 +69,40 @@ namespace Resto.Front.Api.VivaWalletPlugin.Helpers
             SetReceipt(doc, response);
 
             return doc;
+        }
+
+        internal static XElement CreateDoc(DailyReport report)
+        {
+            var doc = new XElement("center");
+            doc.Add(new XElement("center", "DAILY REPORT"));
+            doc.Add(Pair("Terminal", report.Terminal));
+            doc.Add(Pair("Till shift", report.TillShift));
+            doc.Add(Pair("First", report.FirstTransaction));
+            doc.Add(Pair("Last", report.LastTransaction));
+
+            foreach (var details in report.PaymentDetails)
+            {
+                doc.Add(new XElement("center", details.CardType));
+                SetTotals(doc, details.NumberOfPayments, details.TotalPaymentsAmount, details.NumberOfRefunds, details.TotalRefundAmount);
+            }
+
+            doc.Add(new XElement("center", "TOTAL"));
+            SetTotals(doc, report.NumberOfPayments, report.TotalPaymentsAmount, report.NumberOfRefunds, report.TotalRefundAmount);
+
+            doc.Add(new XElement("cut"));
+
+            return doc;
+        }
+
+        private static void SetTotals(XElement doc, int payments, decimal paymentsAmount, int refunds, decimal refundAmount)
+        {
+            doc.Add(Pair("Payments", payments + " / " + paymentsAmount.ToString("0.00") + " " + Properties.Settings.Default.currency));
+            doc.Add(Pair("Refunds", refunds + " / " + refundAmount.ToString("0.00") + " " + Properties.Settings.Default.currency));
+        }
+
+        private static XElement Pair(string left, string right)
+        {
+            return new XElement("pair", new XAttribute("left", left), new XAttribute("right", right ?? ""));
         }
 
         private static void SetReceipt(XElement doc, txSaleResponse response)

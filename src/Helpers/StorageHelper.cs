@@ -1,8 +1,12 @@
+using Newtonsoft.Json;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Security;
+using Resto.Front.Api.VivaWalletPlugin.Models;
 using Resto.Front.Api.VivaWalletPlugin.Storage;
+using Resto.Front.Api.VivaWalletPlugin.VivaWalletTypes;
 using System;
 using System.Linq;
+using System.Xml.Linq;
 
 namespace Resto.Front.Api.VivaWalletPlugin.Helpers
 {
@@ -14,12 +18,11 @@ namespace Resto.Front.Api.VivaWalletPlugin.Helpers
             // try below.
             var session = PluginContext.Operations.GetCafeSessions().FirstOrDefault();
 
-            var payment = new PaymentEntity();
+            PaymentEntity payment = null;
 
             #region Reports
 
-            // Any failure is only logged and the empty entity created above is returned, so the
-            // caller's null check never skips storing it.
+            // Any failure is only logged and null is returned, so the caller stores nothing.
             try
             {
                 payment = new PaymentEntity
@@ -48,6 +51,54 @@ namespace Resto.Front.Api.VivaWalletPlugin.Helpers
         internal static TransactionEntity CreateTransactionEntity(Guid paymentItemId, string request, string response, bool isRefund)
         {
             return new TransactionEntity(Guid.NewGuid(), paymentItemId, request, response, isRefund);
+        }
+
+        /// <summary>
+        /// Totals of the current cafe session's payments whose newest stored terminal response was
+        /// approved; declined and cancelled attempts don't count.
+        /// </summary>
+        internal static DailyReport CreateDailyReport(Storage.Storage storage)
+        {
+            var session = PluginContext.Operations.GetCafeSessions().FirstOrDefault();
+            var approved = storage.GetTransactions().GroupBy(t => t.PaymentId)
+                .Where(g => JsonConvert.DeserializeObject<txSaleResponse>(g.Last().Responce)?.respCodeResp == "00")
+                .Select(g => g.Key).ToList();
+            var payments = storage.GetPayments(session.Id).Where(p => approved.Contains(p.PaymentId)).ToList();
+            var details = payments.GroupBy(p => p.CardType).Select(g => new PaymentDetails
+            {
+                CardType = g.Key,
+                NumberOfPayments = g.Count(p => !p.IsRefund),
+                TotalPaymentsAmount = g.Where(p => !p.IsRefund).Sum(p => p.PaymentSum),
+                NumberOfRefunds = g.Count(p => p.IsRefund),
+                TotalRefundAmount = g.Where(p => p.IsRefund).Sum(p => p.PaymentSum)
+            }).ToList();
+
+            return new DailyReport
+            {
+                Terminal = Properties.Settings.Default.ip + ":" + Properties.Settings.Default.port,
+                TillShift = session.Number.ToString(),
+                FirstTransaction = payments.FirstOrDefault()?.PaymentDate.ToString(),
+                LastTransaction = payments.LastOrDefault()?.PaymentDate.ToString(),
+                PaymentDetails = details,
+                NumberOfPayments = details.Sum(d => d.NumberOfPayments),
+                TotalPaymentsAmount = details.Sum(d => d.TotalPaymentsAmount),
+                NumberOfRefunds = details.Sum(d => d.NumberOfRefunds),
+                TotalRefundAmount = details.Sum(d => d.TotalRefundAmount)
+            };
+        }
+
+        /// <summary>
+        /// The receipt of the newest stored exchange that got a response, or null when there is none.
+        /// </summary>
+        internal static XElement CreateLastTransactionDoc(Storage.Storage storage)
+        {
+            var last = storage.GetTransactions().LastOrDefault(t => t.Responce != "null");
+            if (last == null)
+                return null;
+
+            return last.IsRefund
+                ? PluginHelpers.CreateDoc(JsonConvert.DeserializeObject<txCancelResponse>(last.Responce))
+                : PluginHelpers.CreateDoc(JsonConvert.DeserializeObject<txSaleResponse>(last.Responce));
         }
     }
 }

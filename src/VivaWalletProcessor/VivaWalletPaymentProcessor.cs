@@ -289,7 +289,7 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
         /// Both rows are written only when a payment entity was built; the payment is upserted by
         /// its id and the transaction is always added as a new row.
         /// </summary>
-        private void CreateEntities(Guid paymentItemId, Guid orderId, IUser cashier, decimal sum, string cardTypeResp, string request, string response, bool isRerfund)
+        internal void CreateEntities(Guid paymentItemId, Guid orderId, IUser cashier, decimal sum, string cardTypeResp, string request, string response, bool isRerfund)
         {
             var payment = StorageHelper.CreatePaymentEntity(paymentItemId, orderId, cashier, PaymentSystemKey, sum, cardTypeResp, isRerfund);
             var transaction = StorageHelper.CreateTransactionEntity(paymentItemId, request, response, isRerfund);
