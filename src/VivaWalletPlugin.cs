@@ -31,7 +31,7 @@ namespace Resto.Front.Api.VivaWalletPlugin
             {
                 var doc = StorageHelper.CreateLastTransactionDoc(processor.Storage);
                 if (doc == null)
-                    PluginContext.Log.Info("No transaction stored");
+                    PluginContext.Log.Info("No approved transaction stored");
                 else
                     x.printer.Print(new ReceiptSlip { Doc = doc });
             }));

@@ -56,10 +56,16 @@ namespace Resto.Front.Api.VivaWalletPlugin.Tests
                     print((null, host.Printer));
                     Assert.Null(host.Printer.Last);
 
-                    var request = new TxSaleRequest { sessionId = "002690", uniqueTxnId = "a1b2c3", amount = "7.00", ISV_amount = "0.00" };
-                    var sale = new VivaWallet("127.0.0.1", terminal.Port).Sale(request, CancellationToken.None);
-                    ((VivaWalletPaymentProcessor)host.PaymentSystems[0]).CreateEntities(Guid.NewGuid(), Guid.NewGuid(), new Cashier(), 7m,
-                        sale.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(sale), false);
+                    txSaleResponse Sale(string amount)
+                    {
+                        var request = new TxSaleRequest { sessionId = "002690", uniqueTxnId = "a1b2c3", amount = amount, ISV_amount = "0.00" };
+                        var response = new VivaWallet("127.0.0.1", terminal.Port).Sale(request, CancellationToken.None);
+                        ((VivaWalletPaymentProcessor)host.PaymentSystems[0]).CreateEntities(Guid.NewGuid(), Guid.NewGuid(), new Cashier(), 7m,
+                            response.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(response), false);
+                        return response;
+                    }
+                    var sale = Sale("7.00");
+                    Sale("5000.00"); // declined: it has no receipt
                     print((null, host.Printer));
                     var slip = host.Printer.Last.Doc.ToString();
                     Assert.Contains("SALE:", slip);

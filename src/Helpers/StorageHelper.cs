@@ -60,9 +60,7 @@ namespace Resto.Front.Api.VivaWalletPlugin.Helpers
         internal static DailyReport CreateDailyReport(Storage.Storage storage)
         {
             var session = PluginContext.Operations.GetCafeSessions().FirstOrDefault();
-            var approved = storage.GetTransactions().GroupBy(t => t.PaymentId)
-                .Where(g => JsonConvert.DeserializeObject<txSaleResponse>(g.Last().Responce)?.respCodeResp == "00")
-                .Select(g => g.Key).ToList();
+            var approved = storage.GetTransactions().GroupBy(t => t.PaymentId).Where(g => IsApproved(g.Last())).Select(g => g.Key).ToList();
             var payments = storage.GetPayments(session.Id).Where(p => approved.Contains(p.PaymentId)).ToList();
             var details = payments.GroupBy(p => p.CardType).Select(g => new PaymentDetails
             {
@@ -88,17 +86,23 @@ namespace Resto.Front.Api.VivaWalletPlugin.Helpers
         }
 
         /// <summary>
-        /// The receipt of the newest stored exchange that got a response, or null when there is none.
+        /// The receipt of the newest approved exchange, the only kind that gets one, or null when
+        /// there is none.
         /// </summary>
         internal static XElement CreateLastTransactionDoc(Storage.Storage storage)
         {
-            var last = storage.GetTransactions().LastOrDefault(t => t.Responce != "null");
+            var last = storage.GetTransactions().LastOrDefault(IsApproved);
             if (last == null)
                 return null;
 
             return last.IsRefund
                 ? PluginHelpers.CreateDoc(JsonConvert.DeserializeObject<txCancelResponse>(last.Responce))
                 : PluginHelpers.CreateDoc(JsonConvert.DeserializeObject<txSaleResponse>(last.Responce));
+        }
+
+        private static bool IsApproved(TransactionEntity transaction)
+        {
+            return JsonConvert.DeserializeObject<txSaleResponse>(transaction.Responce)?.respCodeResp == "00";
         }
     }
 }

@@ -1,8 +1,5 @@
-// Stand-in for the card terminal, a device that can't be had here. It listens on 127.0.0.1 and
-// speaks the terminal's ECR protocol (shared/viva-ecr.md): on each connection it sends txReady,
-// reads one request and answers it. Sales up to the limit are approved with the card it was
-// started with; a cancel refunds at most what is left of a remembered approved sale.
-// Run: mono VivaTerminal.exe [port, default 8080] [limit, default 1000.00]
+// Stand-in for the card terminal, a device that can't be had here: it speaks the terminal's ECR
+// protocol (shared/viva-ecr.md) on 127.0.0.1. Run: mono VivaTerminal.exe [port] [limit]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
