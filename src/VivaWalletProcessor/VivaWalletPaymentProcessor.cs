@@ -89,21 +89,26 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
                     wait_window.Show();
                 }));
                 
-                respose = wallet.Sale(request, tokenSource.Token);
-
-                // Stored before the response code is checked, so declined and cancelled attempts
-                // are recorded too.
-                CreateEntities(paymentItem.Id, order.Id, cashier, sum, respose?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(respose), false);
-
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                try
                 {
-                    try { wait_window?.Close(); }
-                    catch (Exception ex) 
-                    { 
-                        PluginContext.Log.Error(ex.ToString()); 
-                    }
-                }));
-                exit = true;
+                    respose = wallet.Sale(request, tokenSource.Token);
+
+                    // Stored before the response code is checked, so declined and cancelled attempts
+                    // are recorded too.
+                    CreateEntities(paymentItem.Id, order.Id, cashier, sum, respose?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(respose), false);
+                }
+                finally
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
+                        try { wait_window?.Close(); }
+                        catch (Exception ex) 
+                        { 
+                            PluginContext.Log.Error(ex.ToString()); 
+                        }
+                    }));
+                    exit = true;
+                }
 
                 // Only "00" counts as approval, and a null response (for example after
                 // cancellation) falls to the failure branch.
@@ -189,21 +194,26 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
                     wait_window.Show();
                 }));
                 
-                response = wallet.Cancel(request, tokenSource.Token);
-                
-                // orderId.Value throws when no order is given, and the catch below turns that into
-                // a failed payment.
-                CreateEntities(transactionId, orderId.Value, cashier, sum, response?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(response), true);
-
-                Application.Current.Dispatcher.Invoke(new Action(() => 
+                try
                 {
-                    try { wait_window?.Close(); }
-                    catch (Exception ex) 
+                    response = wallet.Cancel(request, tokenSource.Token);
+                
+                    // orderId.Value throws when no order is given, and the catch below turns that into
+                    // a failed payment.
+                    CreateEntities(transactionId, orderId.Value, cashier, sum, response?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(response), true);
+                }
+                finally
+                {
+                    Application.Current.Dispatcher.Invoke(new Action(() => 
                     {
-                        PluginContext.Log.Error(ex.ToString());
-                    }
-                }));
-                exit = true;
+                        try { wait_window?.Close(); }
+                        catch (Exception ex) 
+                        {
+                            PluginContext.Log.Error(ex.ToString());
+                        }
+                    }));
+                    exit = true;
+                }
 
                 if (response?.respCodeResp == "00")
                 {
@@ -211,7 +221,7 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
                         printer.Print(new ReceiptSlip() { Doc = PluginHelpers.CreateDoc(response) });
                 }
                 else
-                    throw new PaymentActionFailedException(response?.respMessageResp, false);
+                    throw new PaymentActionFailedException(response?.respMessageResp ?? Resources.strings.Cancelled, false);
             }
             catch (PaymentActionFailedException pe)
             {
