@@ -69,7 +69,7 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
                     ISV_amount = PluginHelpers.GetIsvAmount(sum)
                 };
 
-                txSaleResponse respose = null;
+                txSaleResponse response = null;
                 WaitWindow wait_window = null;
                 // Set only after the window is closed by code, so the Closing handler can tell a
                 // cashier closing the window from a normal finish and cancel the terminal call
@@ -91,11 +91,11 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
                 
                 try
                 {
-                    respose = wallet.Sale(request, tokenSource.Token);
+                    response = wallet.Sale(request, tokenSource.Token);
 
                     // Stored before the response code is checked, so declined and cancelled attempts
                     // are recorded too.
-                    CreateEntities(paymentItem.Id, order.Id, cashier, sum, respose?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(respose), false);
+                    CreateEntities(paymentItem.Id, order.Id, cashier, sum, response?.cardTypeResp, JsonConvert.SerializeObject(request), JsonConvert.SerializeObject(response), false);
                 }
                 finally
                 {
@@ -112,18 +112,18 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
 
                 // Only "00" counts as approval, and a null response (for example after
                 // cancellation) falls to the failure branch.
-                if (respose?.respCodeResp == "00")
+                if (response?.respCodeResp == "00")
                 {
                     // The order code is kept as rollback data because ReturnPayment sends it back
                     // to the terminal to refund this sale.
-                    context.SetRollbackData(respose.orderCode);
-                    context.SetInfoForReports(respose.accNumberResp, respose.cardTypeResp);
+                    context.SetRollbackData(response.orderCode);
+                    context.SetInfoForReports(response.accNumberResp, response.cardTypeResp);
 
                     if (Properties.Settings.Default.print_receipt)
-                        printer.Print(new ReceiptSlip() { Doc = PluginHelpers.CreateDoc(respose) });
+                        printer.Print(new ReceiptSlip() { Doc = PluginHelpers.CreateDoc(response) });
                 }
                 else
-                    throw new PaymentActionFailedException(respose?.respMessageResp ?? Resources.strings.Cancelled, false);
+                    throw new PaymentActionFailedException(response?.respMessageResp ?? Resources.strings.Cancelled, false);
 
             }
             catch (PaymentActionFailedException pe)
@@ -299,10 +299,10 @@ namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
         /// Both rows are written only when a payment entity was built; the payment is upserted by
         /// its id and the transaction is always added as a new row.
         /// </summary>
-        internal void CreateEntities(Guid paymentItemId, Guid orderId, IUser cashier, decimal sum, string cardTypeResp, string request, string response, bool isRerfund)
+        internal void CreateEntities(Guid paymentItemId, Guid orderId, IUser cashier, decimal sum, string cardTypeResp, string request, string response, bool isRefund)
         {
-            var payment = StorageHelper.CreatePaymentEntity(paymentItemId, orderId, cashier, PaymentSystemKey, sum, cardTypeResp, isRerfund);
-            var transaction = StorageHelper.CreateTransactionEntity(paymentItemId, request, response, isRerfund);
+            var payment = StorageHelper.CreatePaymentEntity(paymentItemId, orderId, cashier, PaymentSystemKey, sum, cardTypeResp, isRefund);
+            var transaction = StorageHelper.CreateTransactionEntity(paymentItemId, request, response, isRefund);
 
             if (payment != null)
             {
