@@ -15,7 +15,6 @@ using System;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows;
-using txCancelResponse = Resto.Front.Api.VivaWalletPlugin.VivaWalletTypes.txCancelResponse;
 
 namespace Resto.Front.Api.VivaWalletPlugin.VivaWalletProcessor
 {
